@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using CookComputing.XmlRpc;
 using log4net;
 
 using Ixledor.Library;
@@ -933,6 +932,7 @@ namespace Ixledor.Dispatch
     /// Data returned by GetAllDispatchInfo. If filling it fails partway, some fields keep their
     /// defaults.
     /// </summary>
+    [Serializable]
     public class DispatchInfo
     {
         public Boolean IsDispatchingLocal;
@@ -960,6 +960,7 @@ namespace Ixledor.Dispatch
     /// <summary>
     /// InterfaceData plus dispatch flags. A new instance starts inactive and DETECTED.
     /// </summary>
+    [Serializable]
     public class DispatchInterfaceData : InterfaceData
     {
         private bool _dispatchActive;

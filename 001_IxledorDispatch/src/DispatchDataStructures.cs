@@ -6,12 +6,13 @@ namespace Ixledor.Dispatch
     /// <summary>
     /// Stores the metric settings for dispatching.
     /// </summary>
+    [Serializable]
     public class MetricSettings
     {
         public Boolean metricLatencyEnabled;
         public Boolean metricReliabilityEnabled;
-        public Ixledor.NAT.DispatchControl.MetricBandwidthType metricBandwidthType;
-        public Ixledor.NAT.DispatchControl.SelectionMethod metricSelectionMethod;
+        public Ixledor.NAT.Dispatch.DispatchControl.MetricBandwidthType metricBandwidthType;
+        public Ixledor.NAT.Dispatch.DispatchControl.SelectionMethod metricSelectionMethod;
 
         public Boolean DnsOverrideEnabled;
         public String DnsOverrideAddress;
