@@ -47,6 +47,12 @@ namespace Ixledor.Library
         {
             return Folder(productTag, "settings");
         }
+
+        /// <summary>Created when asked for: file watchers are set on it.</summary>
+        public static string Cache(string productTag)
+        {
+            return Directory.CreateDirectory(Folder(productTag, "cache")).FullName;
+        }
     }
 
     public static class IpFunctions

@@ -17,16 +17,39 @@ static class TestEnvironment
     public static readonly string Root = Path.Combine(Path.GetTempPath(), "ixledor-tests-" + Process.GetCurrentProcess().Id);
     static Process host;
     public static string HostOutput = "";
+    static readonly string hostPort = FreePort().ToString();
+    static string localPort;
 
     static TestEnvironment()
     {
         Environment.SetEnvironmentVariable("IXLEDOR_ROOT", Root);
-        Environment.SetEnvironmentVariable("IXLEDOR_COMMS_PORT", FreePort().ToString());
         Environment.SetEnvironmentVariable("IXLEDOR_HTTP_PORT", FreePort().ToString());
     }
 
     public static void Init()
     {
+    }
+
+    /// <summary>
+    /// Publishes DispatchCalls in this process, as the host does, so that a test's own calls on
+    /// the driver stand-in are what the tray program sees; the comms port then points here.
+    /// </summary>
+    public static void PublishInProcess()
+    {
+        lock (typeof(TestEnvironment))
+        {
+            if (localPort == null)
+            {
+                localPort = FreePort().ToString();
+                System.Collections.Hashtable props = new System.Collections.Hashtable();
+                props["port"] = int.Parse(localPort);
+                props["bindTo"] = "127.0.0.1";
+                props["name"] = "tcp-server";
+                System.Runtime.Remoting.Channels.ChannelServices.RegisterChannel(new System.Runtime.Remoting.Channels.Tcp.TcpServerChannel(props, null), false);
+                System.Runtime.Remoting.RemotingServices.Marshal(new Ixledor.Dispatch.DispatchCalls(), Ixledor.Dispatch.DispatchConstants.NamedPipe);
+            }
+            Environment.SetEnvironmentVariable("IXLEDOR_COMMS_PORT", localPort);
+        }
     }
 
     static int FreePort()
@@ -43,6 +66,7 @@ static class TestEnvironment
     {
         lock (typeof(TestEnvironment))
         {
+            Environment.SetEnvironmentVariable("IXLEDOR_COMMS_PORT", hostPort);
             if (host != null)
                 return;
             ProcessStartInfo start = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IxledorHost.exe"));
@@ -61,6 +85,26 @@ static class TestEnvironment
             drain.IsBackground = true;
             drain.Start();
         }
+    }
+
+    /// <summary>Waits up to the given seconds for the condition.</summary>
+    public static bool WaitFor(Func<bool> condition, int seconds = 12)
+    {
+        DateTime end = DateTime.Now.AddSeconds(seconds);
+        while (!condition())
+        {
+            if (DateTime.Now > end)
+                return false;
+            System.Windows.Forms.Application.DoEvents();
+            Thread.Sleep(100);
+        }
+        return true;
+    }
+
+    public static T Field<T>(object owner, string name)
+    {
+        Type type = owner as Type ?? owner.GetType();
+        return (T)type.GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static).GetValue(owner is Type ? null : owner);
     }
 
     public static string SettingsFile

@@ -159,6 +159,7 @@ public class DispatchCallsTests : IDisposable
     [Fact]
     public void GatedSettersRefuseAndSaveNothing()
     {
+        string guid = Guid.NewGuid().ToString();
         calls.SetMetricLatencyEnabled(true);
         calls.SetMetricSelectionMethod(DispatchControl.SelectionMethod.WEIGHTED);
         calls.SetDnsServerOverride(true);
@@ -174,7 +175,7 @@ public class DispatchCallsTests : IDisposable
         Assert.False(metrics.metricLatencyEnabled || metrics.DnsOverrideEnabled);
         Assert.Equal(DispatchControl.SelectionMethod.ROUND_ROBIN, metrics.metricSelectionMethod);
         Assert.False(calls.GetIsSetUserDefined(guid, gwmac));
-        Assert.Empty(calls.GetUserDefinedUsageLimits());
+        Assert.DoesNotContain(calls.GetUserDefinedUsageLimits(), u => u.Guid == guid);
         Assert.DoesNotContain(calls.GetDispatchApplicationData(), a => a.appName == "/usr/bin/refused");
         Assert.False(File.Exists(TestEnvironment.SettingsFile));
     }

@@ -11,8 +11,8 @@ using Ixledor.BuildProps;
 using Ixledor.Library;
 using Ixledor.Dispatch;
 using Ixledor.Library.UrlServices;
-using Ixledor.NAT.DispatchControl;
-using Ixledor.gopher;
+using static Ixledor.NAT.Dispatch.DispatchControl;
+using Ixledor.NAT.Interfaces;
 using System.Collections.Generic;
 
 sealed class ClientObject : IDisposable
@@ -204,13 +204,13 @@ sealed class ClientObject : IDisposable
 
         helpItem.DropDownItems.Add("Code Components", null, new EventHandler(OnOpenForumClicked));
 
-        ToolStripMenuItem aboutItem = new ToolStripMenuItem("E&xit", null, new EventHandler(OnAboutClicked));
+        ToolStripMenuItem aboutItem = new ToolStripMenuItem("&About", null, new EventHandler(OnAboutClicked));
 
         menu.Items.Add(aboutItem);
 
         menu.Items.Add(new ToolStripSeparator());
 
-        ToolStripMenuItem exitItem = new ToolStripMenuItem("&Show Connecitfy Dispatch Dashboard", null, new EventHandler(OnExitClicked));
+        ToolStripMenuItem exitItem = new ToolStripMenuItem("E&xit", null, new EventHandler(OnExitClicked));
 
         menu.Items.Add(exitItem);
 
@@ -418,7 +418,7 @@ sealed class ClientObject : IDisposable
                             if (adapter.DispatchActive)
                             {
 
-                                if (adapter.DispatchConfigState != DispatchConfigState.Default)
+                                if (adapter.DispatchConfigState != DispatchConfigState.DETECTED)
                                 {
 
                                     configIssue = true;
