@@ -22,7 +22,7 @@ sealed class FacebookShareForm : Form {
     private FileSystemWatcher watcher = new FileSystemWatcher();
     protected static readonly ILog Log = LogManager.GetLogger (typeof (FacebookShareForm));
 
-    private IDispatchCallsProxy dispatchCalls = Proxy.GetProxyFor<IDispatchCallsProxy>("Ixledor");
+    private IDispatchCallsProxy dispatchCalls = Proxy.GetProxyFor<IDispatchCallsProxy>(DispatchConstants.NamedPipe);
 
     // some stock lines for the "Share this on Facebook" text box.
     private String[] stockLines = new String[] {
