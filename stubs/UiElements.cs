@@ -55,28 +55,7 @@ namespace Ixledor.UiElements
             Controls.Add(message);
         }
 
-        private bool closePending;
-
         public void SetMessage(string text) { message.Text = text; }
-
-        /// <summary>The work can end before the box is shown: then it closes as soon as it shows.</summary>
-        public new void Close()
-        {
-            if (Visible)
-                base.Close();
-            else
-                closePending = true;
-        }
-
-        protected override void OnShown(EventArgs e)
-        {
-            base.OnShown(e);
-            if (closePending)
-            {
-                closePending = false;
-                base.Close();
-            }
-        }
 
         /// <summary>-1 shows that the work goes on without a known end.</summary>
         public void SetProgress(int percent)
