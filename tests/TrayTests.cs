@@ -71,6 +71,13 @@ public class TrayTests : IDisposable
         return TestEnvironment.Field<NotifyIcon>(client, "trayIcon");
     }
 
+    /// <summary>A click on the icon as the notification area reports it: a mouse-up.</summary>
+    static void Click(NotifyIcon tray, MouseButtons button)
+    {
+        typeof(NotifyIcon).GetMethod("OnMouseUp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .Invoke(tray, new object[] { new MouseEventArgs(button, 1, 0, 0, 0) });
+    }
+
     static ToolStripMenuItem Item(ClientObject client, string field)
     {
         return TestEnvironment.Field<ToolStripMenuItem>(client, field);
@@ -94,6 +101,16 @@ public class TrayTests : IDisposable
         Assert.Equal(new[] { "Version", "Troubleshooting", "Contact Support", "Code Components" }, ((ToolStripMenuItem)items[8]).DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
         Assert.True(Logged("licence check: no licence"));
         Assert.True(Logged("Proxy disable: True"));
+
+        Click(tray, MouseButtons.Right);
+        Assert.True(tray.ContextMenuStrip.Visible);
+        Assert.False(TestEnvironment.Field<bool>(typeof(WebCacheBrowserWindow), "_loading_lock"));
+        Assert.Null(TestEnvironment.Field<WebCacheBrowserWindow>(typeof(WebCacheBrowserWindow), "_instance"));
+        tray.ContextMenuStrip.Close();
+        Click(tray, MouseButtons.Left);
+        Assert.True(TestEnvironment.WaitFor(() => TestEnvironment.Field<WebCacheBrowserWindow>(typeof(WebCacheBrowserWindow), "_instance") != null));
+        WebCacheBrowserWindow.CloseWindowAsync();
+        Assert.True(TestEnvironment.WaitFor(() => TestEnvironment.Field<WebCacheBrowserWindow>(typeof(WebCacheBrowserWindow), "_instance") == null));
 
         items[11].PerformClick();
         Assert.Null(Tray(client));

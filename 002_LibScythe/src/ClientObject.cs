@@ -149,7 +149,7 @@ sealed class ClientObject : IDisposable
 
         trayIcon.Visible = true;
 
-        trayIcon.Click += new EventHandler(OnTrayIconMouseClick);
+        trayIcon.MouseClick += new MouseEventHandler(OnTrayIconMouseClick);
 
         ContextMenuStrip menu = new ContextMenuStrip();
 
@@ -695,7 +695,7 @@ sealed class ClientObject : IDisposable
     public void OnTrayIconMouseClick(object sender, EventArgs e)
     {
 
-        // NotifyIcon raises Click with MouseEventArgs. Only a left click opens the dashboard,
+        // NotifyIcon raises MouseClick with MouseEventArgs. Only a left click opens the dashboard,
         // since the right button shows the context menu.
         MouseEventArgs mouseArgs = (MouseEventArgs)e;
 
@@ -801,13 +801,13 @@ sealed class ClientObject : IDisposable
     public void OpenManual()
     {
 
-        Process.Start("http://www.dispatch-vendor.example/help/troubleshooting-guide/");
+        Commands.LaunchUrl("http://www.dispatch-vendor.example/help/troubleshooting-guide/");
 
     }
     public void OnOpenForumClicked(object sender, EventArgs e)
     {
 
-        Process.Start("http://www.dispatch-vendor.example/help/code-components/");
+        Commands.LaunchUrl("http://www.dispatch-vendor.example/help/code-components/");
 
     }
 }

@@ -11,16 +11,23 @@ internal static class ResourceImages
         return typeof(ResourceImages).Assembly.GetManifestResourceStream(name);
     }
 
+    /// <summary>
+    /// One icon for each state: the monitor thread sets the tray icon at every poll, and the same
+    /// icon leaves the one being painted alone.
+    /// </summary>
+    private static readonly Icon icon = new Icon(Resource("tray.ico"));
+    private static readonly Icon iconAlt = new Icon(Resource("tray_active.ico"));
+
     /// <summary>The tray icon while nothing is dispatching.</summary>
     public static Icon GetIcon()
     {
-        return new Icon(Resource("tray.ico"));
+        return icon;
     }
 
     /// <summary>The tray icon while dispatching.</summary>
     public static Icon GetIconAlt()
     {
-        return new Icon(Resource("tray_active.ico"));
+        return iconAlt;
     }
 
     public static Image about_credits_header_img_new
