@@ -53,20 +53,15 @@ public class DashboardTests : IDisposable
     }
 
     /// <summary>
-    /// Waits for the post in the outbox and for the dialog to close. Under Mono a worker's
-    /// completion is not always delivered to a later window thread, so the progress box is closed
-    /// here once the post is written, as its completion handler does.
+    /// Waits for the post in the outbox and for the dialog to close by itself, which it does once
+    /// the worker's completion has closed the progress box.
     /// </summary>
     static void Post(Form dialog, string outbox)
     {
         string file = Path.Combine(Directories.Cache(Ixledor.BuildVersion.ProductTag), outbox);
         Assert.True(TestEnvironment.WaitFor(() => File.Exists(file)));
-        if (!TestEnvironment.WaitFor(() => dialog.IsDisposed || !dialog.Visible, 2))
-        {
-            Form progress = Application.OpenForms.OfType<Ixledor.UiElements.ProgressBox>().First(f => f.Visible);
-            OnUi(progress, () => progress.Close());
-        }
         Assert.True(TestEnvironment.WaitFor(() => dialog.IsDisposed || !dialog.Visible));
+        Assert.DoesNotContain(Application.OpenForms.OfType<Ixledor.UiElements.ProgressBox>(), f => f.Visible);
     }
 
     bool Logged(string message)

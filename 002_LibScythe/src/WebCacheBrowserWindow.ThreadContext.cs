@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Windows.Forms;
 
 sealed partial class WebCacheBrowserWindow
@@ -7,11 +8,14 @@ sealed partial class WebCacheBrowserWindow
 	{
 		/// <summary>
 		/// The window thread: builds the one dashboard window, shows the page and runs the
-		/// window's message loop until it closes.
+		/// window's message loop until it closes. Work posted on this thread, such as a share
+		/// dialog's upload completion, comes back to it through the window.
 		/// </summary>
 		public void RunWindow()
 		{
+			WindowsFormsSynchronizationContext.AutoInstall = false;
 			WebCacheBrowserWindow window = new WebCacheBrowserWindow();
+			SynchronizationContext.SetSynchronizationContext(new WindowSynchronizationContext(window));
 			lock (_lock)
 			{
 				_instance = window;
@@ -29,5 +33,21 @@ sealed partial class WebCacheBrowserWindow
 			_instance.ShowPage(Page);
 			_instance.Activate();
 		}
+	}
+
+	/// <summary>
+	/// Posts to the thread of the window it was made for, as .NET's context does for each UI thread.
+	/// </summary>
+	private sealed class WindowSynchronizationContext : SynchronizationContext
+	{
+		private readonly Control _window;
+
+		public WindowSynchronizationContext(Control window) { _window = window; }
+
+		public override void Post(SendOrPostCallback d, object state) { _window.BeginInvoke(d, new object[] { state }); }
+
+		public override void Send(SendOrPostCallback d, object state) { _window.Invoke(d, new object[] { state }); }
+
+		public override SynchronizationContext CreateCopy() { return new WindowSynchronizationContext(_window); }
 	}
 }
