@@ -35,7 +35,7 @@ public class DashboardTests : IDisposable
         }
     }
 
-    static WebCacheBrowserWindow Window()
+    internal static WebCacheBrowserWindow Window()
     {
         return TestEnvironment.Field<WebCacheBrowserWindow>(typeof(WebCacheBrowserWindow), "_instance");
     }

@@ -105,12 +105,12 @@ public class TrayTests : IDisposable
         Click(tray, MouseButtons.Right);
         Assert.True(tray.ContextMenuStrip.Visible);
         Assert.False(TestEnvironment.Field<bool>(typeof(WebCacheBrowserWindow), "_loading_lock"));
-        Assert.Null(TestEnvironment.Field<WebCacheBrowserWindow>(typeof(WebCacheBrowserWindow), "_instance"));
+        Assert.Null(DashboardTests.Window());
         tray.ContextMenuStrip.Close();
         Click(tray, MouseButtons.Left);
-        Assert.True(TestEnvironment.WaitFor(() => TestEnvironment.Field<WebCacheBrowserWindow>(typeof(WebCacheBrowserWindow), "_instance") != null));
+        Assert.True(TestEnvironment.WaitFor(() => DashboardTests.Window() != null));
         WebCacheBrowserWindow.CloseWindowAsync();
-        Assert.True(TestEnvironment.WaitFor(() => TestEnvironment.Field<WebCacheBrowserWindow>(typeof(WebCacheBrowserWindow), "_instance") == null));
+        Assert.True(TestEnvironment.WaitFor(() => DashboardTests.Window() == null));
 
         items[11].PerformClick();
         Assert.Null(Tray(client));
