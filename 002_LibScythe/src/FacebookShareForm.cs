@@ -81,6 +81,8 @@ sealed class FacebookShareForm : Form {
         worker.WorkerSupportsCancellation = true;
         worker.DoWork += new System.ComponentModel.DoWorkEventHandler(this.UploadWorker_DoWork);
         worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(UploadWorker_RunWorkerCompleted);
+        // The upload starts once the box is up, so that the completion finds a window to close.
+        progressBox.Shown += delegate { worker.RunWorkerAsync(); };
         progressBox.SetMessage("Please wait while we update Facebook...");
         progressBox.SetProgress(-1);
 
@@ -154,7 +156,6 @@ sealed class FacebookShareForm : Form {
         // Reset before each run. The worker sets it from the post result, and an exception leaves
         // it false.
         StartedIn = false;
-        worker.RunWorkerAsync();
         // ShowDialog blocks until RunWorkerCompleted closes the box, so StartedIn is settled when
         // this returns.
         progressBox.ShowDialog();

@@ -75,6 +75,8 @@ sealed partial class ToolForm : Form
 		_worker.WorkerSupportsCancellation = true;
 		_worker.DoWork += _postUpdateClicked;
 		_worker.RunWorkerCompleted += _postUpdateCompleted;
+		// The post starts once the box is up, so that the completion finds a window to close.
+		_pb.Shown += delegate { _worker.RunWorkerAsync(); };
 		
 		_pb.SetMessage(strings.s_twitter_progress_posting_message);
 		_pb.SetProgress(-1);
@@ -169,7 +171,6 @@ sealed partial class ToolForm : Form
 		}
 		// Reset first, so an exception inside the worker leaves the post marked as failed.
 		_wasSuccessful = false;
-		_worker.RunWorkerAsync();
 		// ShowDialog blocks until _postUpdateCompleted closes the box, so _wasSuccessful is read
 		// only after the worker has finished.
 		_pb.ShowDialog();
