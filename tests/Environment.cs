@@ -8,6 +8,15 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+/// <summary>Stops the example host once the test class that started it is done.</summary>
+public sealed class HostFixture : IDisposable
+{
+    public void Dispose()
+    {
+        TestEnvironment.StopHost();
+    }
+}
+
 /// <summary>
 /// One folder root and one pair of free ports for the whole run, and the example host started
 /// once as its own process when a test needs it.
@@ -73,7 +82,6 @@ static class TestEnvironment
             start.UseShellExecute = false;
             start.RedirectStandardOutput = true;
             host = Process.Start(start);
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { host.Kill(); } catch (Exception) { } };
             string line;
             while ((line = host.StandardOutput.ReadLine()) != null)
             {
@@ -84,6 +92,19 @@ static class TestEnvironment
             Thread drain = new Thread(() => host.StandardOutput.ReadToEnd());
             drain.IsBackground = true;
             drain.Start();
+        }
+    }
+
+    /// <summary>Stops the example host, if it runs, and waits for it to end.</summary>
+    public static void StopHost()
+    {
+        lock (typeof(TestEnvironment))
+        {
+            if (host == null)
+                return;
+            host.Kill();
+            host.WaitForExit();
+            host = null;
         }
     }
 

@@ -9,7 +9,7 @@ using Ixledor.Plugin.Comms;
 using log4net.Appender;
 using Xunit;
 
-public class PluginHostTests
+public class PluginHostTests : IClassFixture<HostFixture>
 {
     public PluginHostTests()
     {
