@@ -89,7 +89,8 @@ static class TestEnvironment
                 if (line.StartsWith("web: "))
                     break;
             }
-            Thread drain = new Thread(() => host.StandardOutput.ReadToEnd());
+            StreamReader output = host.StandardOutput;
+            Thread drain = new Thread(() => output.ReadToEnd());
             drain.IsBackground = true;
             drain.Start();
         }
