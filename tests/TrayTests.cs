@@ -15,6 +15,7 @@ public class TrayTests : IDisposable
 {
     readonly MemoryAppender log = new MemoryAppender();
     readonly List<ClientObject> clients = new List<ClientObject>();
+    readonly Dictionary<ClientObject, List<string>> balloons = new Dictionary<ClientObject, List<string>>();
     readonly InterfaceData adapter;
     readonly byte[] mac;
 
@@ -36,6 +37,7 @@ public class TrayTests : IDisposable
         DispatchControl.DisableLocalAggregation();
         DispatchControl.DispatchResetNetworkUsage(adapter.Guid, mac);
         DispatchControl.SetUserDefinedUsageLimit(adapter.Guid, mac, 0, 0);
+        DispatchControl.ClearDispatchInterfaceStates();
     }
 
     static string SettingsXml
@@ -47,23 +49,17 @@ public class TrayTests : IDisposable
     {
         ClientObject client = new ClientObject();
         clients.Add(client);
+        // Mono shows one balloon at a time, so each is read as it is shown.
+        List<string> shown = balloons[client] = new List<string>();
+        IntPtr owner = TestEnvironment.Field<Control>(Tray(client), "window").Handle;
+        Tray(client).BalloonTipShown += (s, e) => shown.AddRange(Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "BalloonWindow" && TestEnvironment.Field<IntPtr>(f, "owner") == owner).Select(f => f.Text));
         return client;
     }
 
-    /// <summary>The texts of the balloons this tray icon has shown (Mono keeps one window each).</summary>
-    static string[] Balloons(ClientObject client)
+    /// <summary>The texts of the balloons this tray icon has shown.</summary>
+    string[] Balloons(ClientObject client)
     {
-        IntPtr owner = TestEnvironment.Field<Control>(Tray(client), "window").Handle;
-        while (true)
-        {
-            try
-            {
-                return Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "BalloonWindow" && TestEnvironment.Field<IntPtr>(f, "owner") == owner).Select(f => f.Text).ToArray();
-            }
-            catch (InvalidOperationException)
-            {
-            }
-        }
+        return balloons[client].ToArray();
     }
 
     static NotifyIcon Tray(ClientObject client)
@@ -111,6 +107,10 @@ public class TrayTests : IDisposable
         Assert.True(TestEnvironment.WaitFor(() => DashboardTests.Window() != null));
         WebCacheBrowserWindow.CloseWindowAsync();
         Assert.True(TestEnvironment.WaitFor(() => DashboardTests.Window() == null));
+        client.OpenDefaultPage();
+        Assert.True(TestEnvironment.WaitFor(() => DashboardTests.Window() != null && DashboardTests.Window().IsHandleCreated));
+        WebCacheBrowserWindow.CloseWindowAsync();
+        Assert.True(TestEnvironment.WaitFor(() => DashboardTests.Window() == null));
 
         items[11].PerformClick();
         Assert.Null(Tray(client));
@@ -139,13 +139,18 @@ public class TrayTests : IDisposable
         DispatchControl.DispatchSetNetworkUsage(adapter.Guid, mac, 104857600, 0);
         DispatchControl.EnableLocalAggregation();
         ClientObject client = Start();
+        List<int> textThreads = new List<int>();
+        Item(client, "localDispatchItem").TextChanged += (s, e) => textThreads.Add(Thread.CurrentThread.ManagedThreadId);
         Func<string, bool> shows = text => TestEnvironment.WaitFor(() => Balloons(client).Any(b => b.StartsWith(text)));
         Assert.True(shows("Dispatch will shut down all Internet connections"));
+        Assert.True(shows("Dispatch has normal LAN or Internet performance"));
         Assert.Equal("Ixledor Dispatch Active", Tray(client).Text);
         Assert.Equal("Stop Local Dispatching", Item(client, "localDispatchItem").Text);
 
         DispatchControl.DispatchResetNetworkUsage(adapter.Guid, mac);
         Assert.True(shows("Dispatch added '" + adapter.Name + "' to plan."));
+        DispatchControl.SetDispatchInterfaceState(adapter.Guid, mac, DispatchControl.DispatchConfigState.USER_SELECTED);
+        Assert.True(shows("Dispatch has low LAN or Internet performance"));
         DispatchControl.DispatchSetNetworkUsage(adapter.Guid, mac, 103809024, 0);
         Assert.True(shows("100 MB limit on the '" + adapter.Name + "' device is REACHED."));
         DispatchControl.DispatchSetNetworkUsage(adapter.Guid, mac, 104857600, 0);
@@ -154,8 +159,21 @@ public class TrayTests : IDisposable
         DispatchControl.DisableLocalAggregation();
         Assert.True(shows("Dispatch will open new Internet connections"));
         Assert.Equal("Ixledor Dispatch", Tray(client).Text);
+        Assert.Equal(new[] { Thread.CurrentThread.ManagedThreadId }, textThreads.Distinct());
         Assert.Single(log.GetEvents(), e => e.RenderedMessage == "page stats%2F1");
         Assert.Single(log.GetEvents(), e => e.RenderedMessage == "page cap%2F20");
+    }
+
+    [Fact]
+    public void MonitorWaitsBetweenPollsWhileTheServiceIsDown()
+    {
+        Environment.SetEnvironmentVariable("IXLEDOR_COMMS_PORT", TestEnvironment.FreePort().ToString());
+        Start();
+        Func<int> failures = () => log.GetEvents().Count(e => e.RenderedMessage.StartsWith("exception in MonitorDispatch"));
+        Assert.True(TestEnvironment.WaitFor(() => failures() > 0));
+        TestEnvironment.PublishInProcess();
+        Thread.Sleep(2000);
+        Assert.Equal(1, failures());
     }
 
     [Fact]
@@ -201,6 +219,12 @@ public class TrayTests : IDisposable
         Assert.False(UiSettingsStore.SaveFile.showPopups);
         Assert.True(UiSettingsStore.SaveFile.useDashboardViaFile);
         Assert.True(File.Exists(SettingsXml));
+
+        File.WriteAllText(SettingsXml, "not xml");
+        UiSettingsStore.SaveFile = new Ixledor.Dispatch.UI.UISaveFile.DispatchUISaveFileXml();
+        UiSettingsStore.Load();
+        Assert.False(UiSettingsStore.SaveFile.showPopups);
+        Assert.Contains("<showPopups>false</showPopups>", File.ReadAllText(SettingsXml));
     }
 
     [Fact]
@@ -228,7 +252,7 @@ public class TrayTests : IDisposable
         ((ToolStripMenuItem)items[8]).DropDownItems[2].PerformClick();
         Assert.True(Logged("sign-in refused"));
         Assert.True(Logged("activation refused"));
-        Assert.True(Logged("launch https://www.dispatch-vendor.example/help/contact?v=.dispatch-vendor.example&platform=win"));
+        Assert.True(Logged("launch https://www.dispatch-vendor.example/help/contact?v=.dispatch-vendor.example&platform=win&url-variables=" + Uri.EscapeDataString(Ixledor.Library.UrlServices.UrlDecoration.GetUrlVariables()) + "&session-id="));
 
         Thread clicker = new Thread(() => items[5].PerformClick());
         clicker.Start();

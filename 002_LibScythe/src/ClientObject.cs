@@ -30,6 +30,12 @@ sealed class ClientObject : IDisposable
 
     NotifyIcon trayIcon;
 
+    /// <summary>
+    /// Made on the UI thread: the monitor thread changes the icon, its menu and its balloons
+    /// through it, since those are not safe to change from another thread.
+    /// </summary>
+    Control uiControl = new Control();
+
     Microsoft.Win32.PowerModeChangedEventHandler powerModeChangedHandler;
 
     /// <summary>
@@ -248,6 +254,8 @@ sealed class ClientObject : IDisposable
 
         trayIcon.ContextMenuStrip = menu;
 
+        uiControl.CreateControl();
+
         // A background thread so it does not keep the process alive after Application.Exit.
         Thread monitorThread = new Thread(MonitorDispatch);
 
@@ -346,7 +354,8 @@ sealed class ClientObject : IDisposable
             // 500 × 10 gives 5000 ms between polls.
             int pollInterval = 500 * 10;
 
-            while (true)
+            // The loop ends once the tray icon is removed, at Exit or Dispose.
+            while (trayIcon != null)
             {
 
                 try
@@ -355,21 +364,27 @@ sealed class ClientObject : IDisposable
                     bool isLocal = dispatch.IsDispatchingLocal();
                     bool isClient = dispatch.IsDispatchingClient();
 
-                    if (isLocal)
+                    uiControl.Invoke(new WorkerCallback(delegate
                     {
-                        localDispatchItem.Text = "Stop Local Dispatching";
-                    }
-                    else
-                    {
-                        localDispatchItem.Text = "Start Local Dispatching";
-                    }
+                        if (isLocal)
+                        {
+                            localDispatchItem.Text = "Stop Local Dispatching";
+                        }
+                        else
+                        {
+                            localDispatchItem.Text = "Start Local Dispatching";
+                        }
+                    }));
 
                     if (isLocal || isClient)
                     {
 
-                        trayIcon.Icon = ResourceImages.GetIconAlt();
+                        uiControl.Invoke(new WorkerCallback(delegate
+                        {
+                            trayIcon.Icon = ResourceImages.GetIconAlt();
 
-                        trayIcon.Text = "Ixledor Dispatch Active";
+                            trayIcon.Text = "Ixledor Dispatch Active";
+                        }));
 
                         uint numAdapters = dispatch.GetMaxNumAdapters();
 
@@ -464,11 +479,11 @@ sealed class ClientObject : IDisposable
 
                             mode += " mode";
 
-                            if (possiblyStopped && (!configIssue))
+                            if ((!possiblyStopped) && configIssue)
                             {
                                 ShowBalloon(5, "Dispatch May Have Stopped", "Dispatch has low LAN or Internet performance in" + mode, ToolTipIcon.Warning);
                             }
-                            else if ((!possiblyStopped) && configIssue)
+                            else if (possiblyStopped && (!configIssue))
                             {
                                 ShowBalloon(5, "Dispatch Restarted", "Dispatch has normal LAN or Internet performance in" + mode, ToolTipIcon.Info);
                             }
@@ -568,18 +583,22 @@ sealed class ClientObject : IDisposable
                         // While nothing is dispatching, adapters, peaks and limits are left
                         // untouched, and their tracked state carries over to the next active
                         // spell.
-                        trayIcon.Icon = ResourceImages.GetIcon();
-                        trayIcon.Text = "Ixledor Dispatch";
+                        uiControl.Invoke(new WorkerCallback(delegate
+                        {
+                            trayIcon.Icon = ResourceImages.GetIcon();
+                            trayIcon.Text = "Ixledor Dispatch";
+                        }));
                     }
 
                     UpdateDispatchState(ref localState, ref clientState, isLocal, isClient);
-
-                    Thread.Sleep(pollInterval);
                 }
                 catch (Exception ex)
                 {
                     Log.Error("exception in MonitorDispatch ", ex);
                 }
+
+                // A failed poll waits as long as a good one.
+                Thread.Sleep(pollInterval);
             }
         }
         catch (Exception ex)
@@ -604,7 +623,10 @@ sealed class ClientObject : IDisposable
         // silences adapter, limit and state balloons alike.
         if (UiSettingsStore.SaveFile.showPopups)
         {
-            trayIcon.ShowBalloonTip(timeout, title, text, icon);
+            uiControl.Invoke(new WorkerCallback(delegate
+            {
+                trayIcon.ShowBalloonTip(timeout, title, text, icon);
+            }));
         }
     }
     private enum DispatchState
@@ -686,7 +708,7 @@ sealed class ClientObject : IDisposable
     }
     public void OpenDefaultPage()
     {
-        WebCacheBrowserWindow.CloseWindowAsync();
+        WebCacheBrowserWindow.OpenOnUiThread(String.Empty);
     }
     public void OpenPage(string url)
     {
@@ -783,7 +805,7 @@ sealed class ClientObject : IDisposable
     public void OnOpenWebsiteClicked(object sender, EventArgs e)
     {
 
-        Commands.LaunchUrl("https://" + Props.webSub + ".dispatch-vendor.example/help/contact?v=" + Props.baseUrl + "&platform=win&url-variables=" + Props.supportSub + "&session-id=" + UrlDecoration.GetUrlVariables() + ClientInfo.BuildReport());
+        Commands.LaunchUrl("https://" + Props.webSub + ".dispatch-vendor.example/help/contact?v=" + Props.baseUrl + "&platform=win&url-variables=" + Uri.EscapeDataString(UrlDecoration.GetUrlVariables()) + "&session-id=" + Props.supportSub + ClientInfo.BuildReport());
 
     }
     public void OnOpenFaqClicked(object sender, EventArgs e)

@@ -84,19 +84,23 @@ internal sealed class UiSettingsStore
         catch (InvalidOperationException arg)
         {
             Log.Debug("error deserializing the ui file", arg);
+            // The caller then tries the backup, or keeps the defaults without writing them.
+            throw;
         }
-        // Runs even when deserialization failed, so the file on disk is rewritten from whatever
-        // SaveFile holds (possibly the defaults) and the backup is replaced by that copy.
+        // Runs only after a good read, so the file on disk is rewritten from the settings just
+        // read and the backup is replaced by that copy.
         Save();
     }
 
     private static void Deserialize(string path)
     {
         XmlSerializer xmlSerializer = new XmlSerializer(typeof(DispatchUISaveFileXml));
-        TextReader textReader = new StreamReader(path);
-        Log.Debug("trying to deserialize");
-        DispatchUISaveFileXml dispatchUISaveFileXml = (DispatchUISaveFileXml)xmlSerializer.Deserialize(textReader);
-        textReader.Close();
+        DispatchUISaveFileXml dispatchUISaveFileXml;
+        using (TextReader textReader = new StreamReader(path))
+        {
+            Log.Debug("trying to deserialize");
+            dispatchUISaveFileXml = (DispatchUISaveFileXml)xmlSerializer.Deserialize(textReader);
+        }
         // SaveFile is replaced only after a complete deserialize, so a failed read leaves the
         // previous settings in place.
         SaveFile = dispatchUISaveFileXml;
@@ -113,9 +117,10 @@ internal sealed class UiSettingsStore
                 {
                     Directory.CreateDirectory(Library.Directories.Settings(BuildVersion.ProductTag));
                 }
-                TextWriter textWriter = new StreamWriter(Library.Directories.Settings(BuildVersion.ProductTag) + "\\ui_settings_" + Environment.UserName + ".xml");
-                xmlSerializer.Serialize(textWriter, SaveFile);
-                textWriter.Close();
+                using (TextWriter textWriter = new StreamWriter(Library.Directories.Settings(BuildVersion.ProductTag) + "\\ui_settings_" + Environment.UserName + ".xml"))
+                {
+                    xmlSerializer.Serialize(textWriter, SaveFile);
+                }
                 // File.Copy throws if the target exists, so the old backup is deleted first; the
                 // backup always mirrors the file just written.
                 if (File.Exists(Library.Directories.Settings(BuildVersion.ProductTag) + "\\ui_settings_" + Environment.UserName + ".backup.xml"))
