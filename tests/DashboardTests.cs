@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Ixledor.Library;
 using log4net.Appender;
@@ -45,6 +46,12 @@ public class DashboardTests : IDisposable
         control.Invoke((MethodInvoker)(() => action()));
     }
 
+    /// <summary>A click on a control that has no PerformClick, such as a picture box.</summary>
+    static void Click(Control control)
+    {
+        OnUi(control, () => typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty }));
+    }
+
     static WebCacheBrowserWindow Open(string page)
     {
         WebCacheBrowserWindow.OpenOnUiThread(page);
@@ -85,7 +92,15 @@ public class DashboardTests : IDisposable
 
         WebCacheBrowserWindow.CloseWindowAsync();
         Assert.True(TestEnvironment.WaitFor(() => Window() == null));
-        Assert.NotSame(first, Open("page=three"));
+        WebCacheBrowserWindow third = Open("page=three");
+        Assert.NotSame(first, third);
+
+        // Opened again while the user closes the window.
+        third.BeginInvoke((MethodInvoker)(() => { Thread.Sleep(500); third.Close(); }));
+        Thread opener = new Thread(() => WebCacheBrowserWindow.OpenOnUiThread("page=four"));
+        opener.Start();
+        Assert.True(opener.Join(5000));
+        Assert.True(TestEnvironment.WaitFor(() => Window() == null));
     }
 
     [Fact]
@@ -131,8 +146,12 @@ public class DashboardTests : IDisposable
         ChildWindowBrowser[] children = open.OfType<ChildWindowBrowser>().Where(c => !(c is WebCacheBrowserWindow)).ToArray();
         Assert.Equal(new[] { "http://dashboard.example/dgrain?a=2", "http://dashboard.example/msphere/share" }, children.Select(c => c.Url).OrderBy(u => u));
 
-        OnUi(window, () => window.CloseAllWindows());
-        Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is ToolForm || children.Contains(f));
+        // Closed from another thread while the window thread handles a pop-up.
+        window.BeginInvoke((MethodInvoker)(() => { Thread.Sleep(500); window.OpenNewWindow("http://dashboard.example/iptv"); }));
+        Thread closer = new Thread(window.CloseAllWindows);
+        closer.Start();
+        Assert.True(closer.Join(5000));
+        Assert.True(TestEnvironment.WaitFor(() => !Application.OpenForms.Cast<Form>().Any(f => f is ToolForm || children.Contains(f))));
     }
 
     [Fact]
@@ -168,7 +187,7 @@ public class DashboardTests : IDisposable
         Assert.True(TestEnvironment.WaitFor(() => message.Enabled));
         Assert.Equal(strings.s_twitter_logged_in + " " + Environment.UserName, TestEnvironment.Field<Label>(dialog, "_label_isLogged").Text);
 
-        OnUi(dialog, () => button("_button_cancel").PerformClick());
+        Click(TestEnvironment.Field<PictureBox>(dialog, "_pictureBox"));
         Assert.NotNull(TestEnvironment.Field<PictureBox>(dialog, "_pictureBox").Image);
         Assert.True(TestEnvironment.Field<CheckBox>(dialog, "_cb_send").Checked);
 
@@ -178,6 +197,12 @@ public class DashboardTests : IDisposable
         string outbox = File.ReadAllText(Path.Combine(Directories.Cache(Ixledor.BuildVersion.ProductTag), "twitter_outbox.txt"));
         Assert.Contains(message.Text + "\thttps://www.dispatch-vendor.example/\t", outbox);
         Assert.Contains("byte image", outbox);
+
+        OnUi(window, () => window.OpenNewWindow(Site + "/donut"));
+        ToolForm cancelled = Application.OpenForms.OfType<ToolForm>().Single(f => !f.IsDisposed);
+        OnUi(cancelled, () => TestEnvironment.Field<Button>(cancelled, "_button_cancel").PerformClick());
+        Assert.True(cancelled.IsDisposed);
+        Assert.Single(File.ReadAllLines(Path.Combine(Directories.Cache(Ixledor.BuildVersion.ProductTag), "twitter_outbox.txt")));
     }
 
     [Fact]
@@ -213,14 +238,26 @@ public class DashboardTests : IDisposable
         Assert.True(TestEnvironment.WaitFor(() => message.Enabled));
         Assert.Equal("Logged in as " + Environment.UserName, TestEnvironment.Field<Label>(dialog, "lbl_username").Text);
 
-        dialog.BeginInvoke((MethodInvoker)(() => button("btn_close").PerformClick()));
+        dialog.BeginInvoke((MethodInvoker)(() => button("btn_post").PerformClick()));
         Post(dialog, "facebook_outbox.txt");
         Assert.True(Logged("launch https://www.facebook.com/" + Environment.UserName));
-        Assert.Contains(message.Text + "\thttps://www.dispatch-vendor.example/android\tno image", File.ReadAllText(Path.Combine(Directories.Cache(Ixledor.BuildVersion.ProductTag), "facebook_outbox.txt")));
+        string outbox = Path.Combine(Directories.Cache(Ixledor.BuildVersion.ProductTag), "facebook_outbox.txt");
+        Assert.Contains(message.Text + "\thttps://www.dispatch-vendor.example/android\tno image", File.ReadAllText(outbox));
 
-        OnUi(window, () => window.OpenNewWindow(Site + "/lanaccess"));
-        dialog = Application.OpenForms.Cast<Form>().Last(f => f.GetType().Name == "FacebookShareForm");
-        Form current = dialog;
+        Func<Form> open = () =>
+        {
+            OnUi(window, () => window.OpenNewWindow(Site + "/lanaccess"));
+            return Application.OpenForms.Cast<Form>().Last(f => f.GetType().Name == "FacebookShareForm");
+        };
+        Form closed = open();
+        Click(TestEnvironment.Field<PictureBox>(closed, "picBox"));
+        Assert.NotNull(TestEnvironment.Field<PictureBox>(closed, "picBox").Image);
+        Assert.True(TestEnvironment.Field<CheckBox>(closed, "chk_image").Checked);
+        OnUi(closed, () => TestEnvironment.Field<Button>(closed, "btn_close").PerformClick());
+        Assert.True(closed.IsDisposed);
+        Assert.Single(File.ReadAllLines(outbox));
+
+        Form current = open();
         OnUi(current, () => TestEnvironment.Field<Button>(current, "btn_login").PerformClick());
         Assert.False(Ixledor.FacebookUpdate.HaveAuthentication());
     }

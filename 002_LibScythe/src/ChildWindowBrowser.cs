@@ -205,8 +205,8 @@ internal partial class ChildWindowBrowser : BrowserWindow
 	/// </summary>
 	void SetWindowDims(Form newWindow, String WINDOW_NAME, Size? defaultSize = null)
 	{
-		// With no saved state, only the event hooks below are attached and the window keeps its
-		// own bounds; defaultSize is used only when a saved entry exists with no size.
+		// With no saved state, the window takes defaultSize where one is given, else keeps its own
+		// bounds.
 		if (UiSettingsStore.SaveFile.windowStates.ContainsKey(WINDOW_NAME))
 		{
 			var state = UiSettingsStore.SaveFile.windowStates[WINDOW_NAME];
@@ -269,6 +269,10 @@ internal partial class ChildWindowBrowser : BrowserWindow
 				newWindow.Bounds = updSize;
 			}
 		}
+		else if (defaultSize.HasValue)
+		{
+			newWindow.Size = defaultSize.Value;
+		}
 
 		// Every move and resize updates the in-memory state, but the settings file is written only
 		// once the window closes.
@@ -282,13 +286,14 @@ internal partial class ChildWindowBrowser : BrowserWindow
 	{
 		lock (SubWindows)
 		{
-			// Each form is disposed on its own UI thread via Invoke, since this may be called from
-			// another thread.
+			// Each form is disposed on its own UI thread via BeginInvoke, since this may be called
+			// from another thread. It does not wait with the lock held: that UI thread may be
+			// waiting for the same lock in HandleWindowPopup.
 			foreach(var form in SubWindows.Values)
 			{
 				if (!form.IsDisposed)
 				{
-					form.Invoke((BrowserWindow.dummyDelegate)(() => 
+					form.BeginInvoke((BrowserWindow.dummyDelegate)(() => 
 					{
 						form.Dispose();
 					}));
@@ -304,8 +309,12 @@ internal partial class ChildWindowBrowser : BrowserWindow
 			// sub-windows are.
 			if(donutWindow != null && !donutWindow.IsDisposed)
 			{
-				donutWindow.Close();
-				donutWindow.Dispose();
+				ToolForm tool = donutWindow;
+				tool.BeginInvoke((BrowserWindow.dummyDelegate)(() =>
+				{
+					tool.Close();
+					tool.Dispose();
+				}));
 			}
 		}
 	}

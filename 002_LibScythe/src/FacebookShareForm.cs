@@ -81,8 +81,9 @@ sealed class FacebookShareForm : Form {
         worker.WorkerSupportsCancellation = true;
         worker.DoWork += new System.ComponentModel.DoWorkEventHandler(this.UploadWorker_DoWork);
         worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(UploadWorker_RunWorkerCompleted);
-        // The upload starts once the box is up, so that the completion finds a window to close.
-        progressBox.Shown += delegate { worker.RunWorkerAsync(); };
+        // The upload starts once the box is up, so that the completion finds a window to close. It
+        // gets the message and a copy of the screenshot here, on the thread that owns the controls.
+        progressBox.Shown += delegate { worker.RunWorkerAsync(Tuple.Create(txt_message.Text, chk_image.Checked ? (Image)picBox.Image.Clone() : null)); };
         progressBox.SetMessage("Please wait while we update Facebook...");
         progressBox.SetProgress(-1);
 
@@ -135,7 +136,10 @@ sealed class FacebookShareForm : Form {
                     this.dash.BringToFront();
                     MessageBox.Show("Your Ixledor window was minimized.  Please click the Share button again");
                 } else {
-                    picBox.Image = null;
+                    // The screenshot shown before is freed once the box lets go of it.
+                    using (Image previous = picBox.Image) {
+                        picBox.Image = null;
+                    }
                     picBox.Image = dash.GetScreenshot();
                     chk_image.Enabled = true;
                     chk_image.Checked = true;
@@ -173,25 +177,27 @@ sealed class FacebookShareForm : Form {
 
     private void UploadWorker_DoWork(object sender, DoWorkEventArgs e) {
         // streams that screenshot up into the facebook.
+        Tuple<string, Image> post = (Tuple<string, Image>)e.Argument;
         try {
-            if (chk_image.Checked) {
+            if (post.Item2 != null) {
                 using (var ms = new MemoryStream()) {
                     // The screenshot is encoded as PNG in memory. Only the Android app link is
                     // sent with the post.
-                    picBox.Image.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                    post.Item2.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                    post.Item2.Dispose();
                     byte[] data = ms.ToArray();
 
                     string android;
                     string iphone;
                     SharePayloadBuilder.GetAppLinks(out android, out iphone);
-                    StartedIn = FacebookUpdate.PostToFacebookWithImage(txt_message.Text, data, android);
+                    StartedIn = FacebookUpdate.PostToFacebookWithImage(post.Item1, data, android);
                     Log.Debug("Uploading data to ixledor.  Success=" + StartedIn);
                 }
             } else {
                 string android;
                 string iphone;
                 SharePayloadBuilder.GetAppLinks(out android, out iphone);
-                StartedIn = FacebookUpdate.PostToFacebook(txt_message.Text, android);
+                StartedIn = FacebookUpdate.PostToFacebook(post.Item1, android);
                 Log.Debug("Uploading data to ixledor.  Success=" + StartedIn);
             }
         } catch (Exception ex) {
@@ -263,6 +269,11 @@ sealed class FacebookShareForm : Form {
         if (d && components != null) {
             components.Dispose();
         } 
+        if (d) {
+            watcher.Dispose();
+            worker.Dispose();
+            progressBox.Dispose();
+        }
         base.Dispose(d);
     }
 
@@ -346,7 +357,7 @@ sealed class FacebookShareForm : Form {
         btn_post.TabIndex = 2;
         btn_post.Text = "Share on Facebook";
         btn_post.UseVisualStyleBackColor = false;
-        btn_post.Click += new System.EventHandler(this.OnPictureBoxClick);
+        btn_post.Click += new System.EventHandler(this.btn_post_Click);
         // 
         // tlp_inner
         // 
@@ -422,7 +433,7 @@ sealed class FacebookShareForm : Form {
         btn_close.TabIndex = 5;
         btn_close.Text = "Close";
         btn_close.UseVisualStyleBackColor = false;
-        btn_close.Click += new System.EventHandler(this.btn_post_Click);
+        btn_close.Click += delegate { Close(); };
         // 
         // chk_image
         // 
@@ -462,6 +473,7 @@ sealed class FacebookShareForm : Form {
         picBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
         picBox.TabIndex = 8;
         picBox.TabStop = false;
+        picBox.Click += new System.EventHandler(this.OnPictureBoxClick);
         // 
         // FacebookShareForm
         // 

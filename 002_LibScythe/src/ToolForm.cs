@@ -75,8 +75,9 @@ sealed partial class ToolForm : Form
 		_worker.WorkerSupportsCancellation = true;
 		_worker.DoWork += _postUpdateClicked;
 		_worker.RunWorkerCompleted += _postUpdateCompleted;
-		// The post starts once the box is up, so that the completion finds a window to close.
-		_pb.Shown += delegate { _worker.RunWorkerAsync(); };
+		// The post starts once the box is up, so that the completion finds a window to close. It gets
+		// the message and a copy of the snapshot here, on the thread that owns the controls.
+		_pb.Shown += delegate { _worker.RunWorkerAsync(Tuple.Create(_textBox.Text, _cb_send.Checked ? (Image)_pictureBox.Image.Clone() : null)); };
 		
 		_pb.SetMessage(strings.s_twitter_progress_posting_message);
 		_pb.SetProgress(-1);
@@ -145,7 +146,11 @@ sealed partial class ToolForm : Form
 			}
 			else
 			{
-				_pictureBox.Image = null;
+				// The snapshot shown before is freed once the box lets go of it.
+				using (Image previous = _pictureBox.Image)
+				{
+					_pictureBox.Image = null;
+				}
 				_pictureBox.Image = _dispatchUI.GetScreenshot();
 				// A fresh snapshot is attached by default.
 				_cb_send.Enabled = true;
@@ -191,21 +196,23 @@ sealed partial class ToolForm : Form
 		
 	private void _postUpdateClicked(object sender, DoWorkEventArgs e)
 	{
+		Tuple<string, Image> post = (Tuple<string, Image>)e.Argument;
 		try
 		{
-			if(_cb_send.Checked)
+			if(post.Item2 != null)
 			{
 				byte[] screenshot;
 				using (MemoryStream memoryStream = new MemoryStream()){
 					// The image is sent as PNG bytes.
-					_pictureBox.Image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
+					post.Item2.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
+					post.Item2.Dispose();
 					screenshot = memoryStream.ToArray();
 				}
 				string url, short_url;					
 
 				SharePayloadBuilder.GetProductUrlAndShortUrl(out url, out short_url);
 				
-				_wasSuccessful = TwitterUpdate.PostUpdateWithMedia(_textBox.Text, screenshot, url);
+				_wasSuccessful = TwitterUpdate.PostUpdateWithMedia(post.Item1, screenshot, url);
 				log.Debug("Results: " + _wasSuccessful);
 				
 			}
@@ -215,7 +222,7 @@ sealed partial class ToolForm : Form
 
 				SharePayloadBuilder.GetProductUrlAndShortUrl(out url, out short_url);
 				
-				_wasSuccessful = TwitterUpdate.PostUpdate(_textBox.Text, url);
+				_wasSuccessful = TwitterUpdate.PostUpdate(post.Item1, url);
 				log.Debug("Results: " + _wasSuccessful);
 			}
 		}

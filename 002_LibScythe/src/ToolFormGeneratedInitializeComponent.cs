@@ -35,6 +35,11 @@ sealed partial class ToolForm : System.Windows.Forms.Form {
         if ((disposing && (components != null))) {
             components.Dispose();
         }
+        if (disposing) {
+            _cache_watcher.Dispose();
+            _worker.Dispose();
+            _pb.Dispose();
+        }
         base.Dispose(disposing);
     }
     
@@ -112,7 +117,7 @@ sealed partial class ToolForm : System.Windows.Forms.Form {
         this._button_cancel.TabIndex = 2;
         this._button_cancel.Text = "Cancel";
         this._button_cancel.UseVisualStyleBackColor = false;
-		this._button_cancel.Click += new System.EventHandler(this._postTweetClicked);
+		this._button_cancel.Click += delegate { Close(); };
        	this._loginPanel.ColumnCount = 2;
         this._loginPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 60F));
         this._loginPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 40F));
@@ -205,6 +210,7 @@ sealed partial class ToolForm : System.Windows.Forms.Form {
         this._pictureBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
         this._pictureBox.TabIndex = 8;
         this._pictureBox.TabStop = false;
+        this._pictureBox.Click += new System.EventHandler(this._postTweetClicked);
 		this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
         this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
         this.BackColor = System.Drawing.Color.White;

@@ -26,10 +26,13 @@ sealed partial class WebCacheBrowserWindow
 		}
 
 		/// <summary>
-		/// Runs on the window thread: shows the page in the live window.
+		/// Runs on the window thread: shows the page in the live window, if it was not closed
+		/// since the call was posted.
 		/// </summary>
 		public void DisplayPage()
 		{
+			if (_instance == null)
+				return;
 			_instance.ShowPage(Page);
 			_instance.Activate();
 		}

@@ -51,9 +51,9 @@ sealed partial class WebCacheBrowserWindow : ChildWindowBrowser {
 			} else {
 				if (((_instance != null) && _instance.IsHandleCreated)) {
 					BrowserWindow.dummyDelegate del = new BrowserWindow.dummyDelegate(context.DisplayPage);
-					// Invoke blocks while _lock is held, until the window thread has run
-					// DisplayPage.
-					_instance.Invoke(del);
+					// BeginInvoke does not wait with _lock held: the window thread takes _lock in
+					// OnClosed when the user closes the window.
+					_instance.BeginInvoke(del);
 				}
 			}
 		} finally {
