@@ -181,6 +181,9 @@ namespace Ixledor.Dispatch
         {
             if (!DispatchLicense.getInstance().allow(FEATURE_CLIENT_DISPATCHING))
                 return DISPATCH_NOT_ALLOWED;
+            // Client mode is refused while auto is set, as local mode is.
+            if (DispatchControl.ShouldDispatchAuto())
+                return DISPATCH_LOCAL_ON;
             DispatchControl.EnableClientAggregation();
             Settings.SaveNow();
 
