@@ -52,8 +52,23 @@ public class TrayTests : IDisposable
         // Mono shows one balloon at a time, so each is read as it is shown.
         List<string> shown = balloons[client] = new List<string>();
         IntPtr owner = TestEnvironment.Field<Control>(Tray(client), "window").Handle;
-        Tray(client).BalloonTipShown += (s, e) => shown.AddRange(Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "BalloonWindow" && TestEnvironment.Field<IntPtr>(f, "owner") == owner).Select(f => f.Text));
+        Tray(client).BalloonTipShown += (s, e) => shown.AddRange(OpenBalloons(owner));
         return client;
+    }
+
+    /// <summary>The texts of the open balloon windows of a tray icon's window.</summary>
+    static string[] OpenBalloons(IntPtr owner)
+    {
+        while (true)
+        {
+            try
+            {
+                return Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "BalloonWindow" && TestEnvironment.Field<IntPtr>(f, "owner") == owner).Select(f => f.Text).ToArray();
+            }
+            catch (InvalidOperationException)
+            {
+            }
+        }
     }
 
     /// <summary>The texts of the balloons this tray icon has shown.</summary>
