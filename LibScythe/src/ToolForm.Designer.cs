@@ -210,7 +210,7 @@ sealed partial class ToolForm : System.Windows.Forms.Form {
         this._pictureBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
         this._pictureBox.TabIndex = 8;
         this._pictureBox.TabStop = false;
-        this._pictureBox.Click += new System.EventHandler(this._postTweetClicked);
+        this._pictureBox.Click += new System.EventHandler(this._takeSnapshotClicked);
 		this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
         this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
         this.BackColor = System.Drawing.Color.White;

@@ -73,7 +73,7 @@ sealed partial class ToolForm : Form
 		// RunWorkerCompleted is raised on the UI thread that started the worker, so closing the
 		// progress box there is allowed.
 		_worker.WorkerSupportsCancellation = true;
-		_worker.DoWork += _postUpdateClicked;
+		_worker.DoWork += _postUpdate;
 		_worker.RunWorkerCompleted += _postUpdateCompleted;
 		// The post starts once the box is up, so that the completion finds a window to close. It gets
 		// the message and a copy of the snapshot here, on the thread that owns the controls.
@@ -131,7 +131,7 @@ sealed partial class ToolForm : Form
 		
 	}
 	
-	private void _postTweetClicked(object sender, EventArgs e)
+	private void _takeSnapshotClicked(object sender, EventArgs e)
 	{
 		if(_dispatchUI == null || _dispatchUI.IsDisposed) return;
 		
@@ -194,7 +194,7 @@ sealed partial class ToolForm : Form
 		_pb.Close();
 	}
 		
-	private void _postUpdateClicked(object sender, DoWorkEventArgs e)
+	private void _postUpdate(object sender, DoWorkEventArgs e)
 	{
 		Tuple<string, Image> post = (Tuple<string, Image>)e.Argument;
 		try
@@ -239,11 +239,11 @@ sealed partial class ToolForm : Form
 	{
 		if(!_authenticated) 
 		{
-			bool isInvalidated = TwitterUpdate.Authenticate();
+			bool isAuthenticated = TwitterUpdate.Authenticate();
 			
 			// On a false result, a failure message is shown and the controls are left as they
 			// were.
-			if(!isInvalidated) 
+			if(!isAuthenticated) 
 			{
 				MessageBox.Show(strings.s_twitter_auth_failed);
 				return;
@@ -263,16 +263,11 @@ sealed partial class ToolForm : Form
 	
 	private void _cacheChanged(object sender, System.IO.FileSystemEventArgs e)
 	{
-		RefreshCallback cd = null;
 		// Watcher events arrive on a pool thread, so the controls are updated only through Invoke
 		// on the UI thread.
 		if (this.InvokeRequired)
 		{
-			if (cd == null)
-			{
-				cd = new RefreshCallback(_authenticationControl);
-			}
-			this.Invoke(cd);
+			this.Invoke(new RefreshCallback(_authenticationControl));
 		}
 		else
 		{
@@ -282,14 +277,9 @@ sealed partial class ToolForm : Form
 	
 	private void _cacheCreated(object sender, System.IO.FileSystemEventArgs e)
 	{
-		RefreshCallback cd = null;
 		if (this.InvokeRequired)
 		{
-			if (cd == null)
-			{
-				cd = new RefreshCallback(_authenticationControl);
-			}
-			this.Invoke(cd);
+			this.Invoke(new RefreshCallback(_authenticationControl));
 		}
 		else
 		{
@@ -299,14 +289,9 @@ sealed partial class ToolForm : Form
 	
 	private void _cacheDeleted(object sender, System.IO.FileSystemEventArgs e)
 	{
-		RefreshCallback cd = null;
 		if (this.InvokeRequired)
 		{
-			if (cd == null)
-			{
-				cd = new RefreshCallback(_authenticationControl);
-			}
-			this.Invoke(cd);
+			this.Invoke(new RefreshCallback(_authenticationControl));
 		}
 		else
 		{
