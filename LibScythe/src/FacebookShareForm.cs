@@ -14,7 +14,7 @@ using Ixledor.Plugin.Comms;
 using log4net;
 
 sealed class FacebookShareForm : Form {
-    private Boolean StartedIn;
+    private Boolean postSucceeded;
     private ChildWindowBrowser dash;
     private Boolean loginSuccess;
     private BackgroundWorker worker = new BackgroundWorker();
@@ -159,11 +159,11 @@ sealed class FacebookShareForm : Form {
         }
         // Reset before each run. The worker sets it from the post result, and an exception leaves
         // it false.
-        StartedIn = false;
-        // ShowDialog blocks until RunWorkerCompleted closes the box, so StartedIn is settled when
+        postSucceeded = false;
+        // ShowDialog blocks until RunWorkerCompleted closes the box, so postSucceeded is settled when
         // this returns.
         progressBox.ShowDialog();
-        if (StartedIn) {
+        if (postSucceeded) {
             Commands.LaunchUrl(FacebookUpdate.GetUserLink());
             this.Close();
         } else {
@@ -190,15 +190,15 @@ sealed class FacebookShareForm : Form {
                     string android;
                     string iphone;
                     SharePayloadBuilder.GetAppLinks(out android, out iphone);
-                    StartedIn = FacebookUpdate.PostToFacebookWithImage(post.Item1, data, android);
-                    Log.Debug("Uploading data to ixledor.  Success=" + StartedIn);
+                    postSucceeded = FacebookUpdate.PostToFacebookWithImage(post.Item1, data, android);
+                    Log.Debug("Uploading data to ixledor.  Success=" + postSucceeded);
                 }
             } else {
                 string android;
                 string iphone;
                 SharePayloadBuilder.GetAppLinks(out android, out iphone);
-                StartedIn = FacebookUpdate.PostToFacebook(post.Item1, android);
-                Log.Debug("Uploading data to ixledor.  Success=" + StartedIn);
+                postSucceeded = FacebookUpdate.PostToFacebook(post.Item1, android);
+                Log.Debug("Uploading data to ixledor.  Success=" + postSucceeded);
             }
         } catch (Exception ex) {
             Log.Error("failed to share on facebook", ex);
