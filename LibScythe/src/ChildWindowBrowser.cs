@@ -16,8 +16,8 @@ internal partial class ChildWindowBrowser : BrowserWindow
 	/// kind of page has at most one tracked child window.
 	/// </summary>
 	Dictionary<String, BrowserWindow> SubWindows;
-	ToolForm donutWindow;
-	FacebookShareForm LanAppsWindow;
+	ToolForm twitterWindow;
+	FacebookShareForm facebookWindow;
 	
 	public ChildWindowBrowser() : base()
 	{
@@ -59,16 +59,16 @@ internal partial class ChildWindowBrowser : BrowserWindow
 			// strings and deeper paths, is routed to the single tool form.
 			if (url.Contains( "https://"+Props.webSub + Props.baseUrl + "/donut"))
 			{
-				if(donutWindow != null && !donutWindow.IsDisposed)
+				if(twitterWindow != null && !twitterWindow.IsDisposed)
 				{
-					donutWindow.WindowState = FormWindowState.Normal;
-					donutWindow.BringToFront();
+					twitterWindow.WindowState = FormWindowState.Normal;
+					twitterWindow.BringToFront();
 				}else
 				{
-					donutWindow = new ToolForm(this);
+					twitterWindow = new ToolForm(this);
 
-					SetWindowDims(donutWindow, "https://" + Props.webSub + Props.baseUrl + "/donut");
-					donutWindow.Show();
+					SetWindowDims(twitterWindow, "https://" + Props.webSub + Props.baseUrl + "/donut");
+					twitterWindow.Show();
 				}
 				
 				// The browser window created for the popup is never shown on this path; the
@@ -77,17 +77,17 @@ internal partial class ChildWindowBrowser : BrowserWindow
 				newWindow = null;
 			}else if (url.Contains("https://" + Props.webSub + Props.baseUrl + "/lanaccess"))
 			{
-				if (LanAppsWindow != null && !LanAppsWindow.IsDisposed)
+				if (facebookWindow != null && !facebookWindow.IsDisposed)
 				{
-					LanAppsWindow.WindowState = FormWindowState.Normal;
-					LanAppsWindow.BringToFront();
+					facebookWindow.WindowState = FormWindowState.Normal;
+					facebookWindow.BringToFront();
 				}
 				else
 				{
-					LanAppsWindow = new FacebookShareForm(this);
+					facebookWindow = new FacebookShareForm(this);
 
-					SetWindowDims(LanAppsWindow, "https://" + Props.webSub + Props.baseUrl + "/lanaccess");
-					LanAppsWindow.Show();
+					SetWindowDims(facebookWindow, "https://" + Props.webSub + Props.baseUrl + "/lanaccess");
+					facebookWindow.Show();
 				}
 
 				newWindow.Dispose();
@@ -216,13 +216,13 @@ internal partial class ChildWindowBrowser : BrowserWindow
 			}
 			else
 			{
-				var updSize = newWindow.Bounds;
+				var bounds = newWindow.Bounds;
 
 				//ignore negatives
 				if (state.pos_x != -1 && state.pos_y != -1)
 				{
 					//checked to see if valid window pos
-					var location = updSize.Location;
+					var location = bounds.Location;
 					location.Y = state.pos_y;
 					location.X = state.pos_x;
 
@@ -243,7 +243,7 @@ internal partial class ChildWindowBrowser : BrowserWindow
 					//only save the point if its visable in connected monitors otherwise its a potential bug
 					if (inBounds)
 					{
-						updSize.Location = location;
+						bounds.Location = location;
 						// Without Manual start position, Windows Forms ignores the assigned
 						// location when the form is first shown.
 						newWindow.StartPosition = FormStartPosition.Manual;
@@ -253,20 +253,20 @@ internal partial class ChildWindowBrowser : BrowserWindow
 				if (state.size_x != -1 && state.size_y != -1)
 				{
 					//checked to see if valid window size
-					var bounds = updSize.Size;
-					bounds.Height = state.size_y;
-					bounds.Width = state.size_x;
-					updSize.Size = bounds;
+					var size = bounds.Size;
+					size.Height = state.size_y;
+					size.Width = state.size_x;
+					bounds.Size = size;
 				}
 				else if (defaultSize.HasValue)
 				{
 					//no data, use default
-					updSize.Size = defaultSize.Value;
+					bounds.Size = defaultSize.Value;
 				}
 
 				// Location and size are applied in one Bounds assignment so the window is moved
 				// and sized together.
-				newWindow.Bounds = updSize;
+				newWindow.Bounds = bounds;
 			}
 		}
 		else if (defaultSize.HasValue)
@@ -307,9 +307,9 @@ internal partial class ChildWindowBrowser : BrowserWindow
 
 			// The lan access form is not closed here; only the tool form and the tracked
 			// sub-windows are.
-			if(donutWindow != null && !donutWindow.IsDisposed)
+			if(twitterWindow != null && !twitterWindow.IsDisposed)
 			{
-				ToolForm tool = donutWindow;
+				ToolForm tool = twitterWindow;
 				tool.BeginInvoke((BrowserWindow.dummyDelegate)(() =>
 				{
 					tool.Close();
