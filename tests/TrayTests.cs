@@ -115,7 +115,7 @@ public class TrayTests : IDisposable
 
         Click(tray, MouseButtons.Right);
         Assert.True(tray.ContextMenuStrip.Visible);
-        Assert.False(TestEnvironment.Field<bool>(typeof(WebCacheBrowserWindow), "_loading_lock"));
+        Assert.False(TestEnvironment.Field<bool>(typeof(WebCacheBrowserWindow), "_loading"));
         Assert.Null(DashboardTests.Window());
         tray.ContextMenuStrip.Close();
         Click(tray, MouseButtons.Left);

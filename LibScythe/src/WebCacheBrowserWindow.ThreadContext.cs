@@ -19,7 +19,7 @@ sealed partial class WebCacheBrowserWindow
 			lock (_lock)
 			{
 				_instance = window;
-				_loading_lock = false;
+				_loading = false;
 			}
 			window.ShowPage(Page);
 			Application.Run(window);

@@ -19,7 +19,7 @@ sealed partial class WebCacheBrowserWindow : ChildWindowBrowser {
 	protected static readonly ILog Log = LogManager.GetLogger(typeof (WebCacheBrowserWindow));
 
 	/// <summary>
-	/// The one shared dashboard window. It and _loading_lock are read and written only while _lock
+	/// The one shared dashboard window. It and _loading are read and written only while _lock
 	/// is held.
 	/// </summary>
 	private static WebCacheBrowserWindow _instance = null;
@@ -28,19 +28,16 @@ sealed partial class WebCacheBrowserWindow : ChildWindowBrowser {
 	/// Set before the window thread starts, so a call made while the window is still being built
 	/// starts no second thread.
 	/// </summary>
-	private static Boolean _loading_lock = false;
+	private static Boolean _loading = false;
 
 	public static void OpenOnUiThread(string page) {
 		ThreadContext context = new ThreadContext();
 		context.Page = page;
-		Boolean lockTaken_this = false;
-		object _this = _lock;
-		try {
-			System.Threading.Monitor.Enter(_this, ref lockTaken_this);
+		lock (_lock) {
 			// Only the first call starts a UI thread. Later calls reuse the live window. A call
 			// made while it is still loading, before its handle exists, does nothing.
-			if (((! _loading_lock) && (_instance == null))) {
-				_loading_lock = true;
+			if (((! _loading) && (_instance == null))) {
+				_loading = true;
 				Thread work = new Thread(new ThreadStart(context.RunWindow));
 				// The browser window must run on an STA thread.
 				work.SetApartmentState(ApartmentState.STA);
@@ -56,9 +53,6 @@ sealed partial class WebCacheBrowserWindow : ChildWindowBrowser {
 					_instance.BeginInvoke(del);
 				}
 			}
-		} finally {
-			if (lockTaken_this)
-				System.Threading.Monitor.Exit(_this);
 		}
 	}
 
@@ -92,22 +86,18 @@ sealed partial class WebCacheBrowserWindow : ChildWindowBrowser {
 		}
 		// The order gives base path, '?', the URL variables, the dispatch variables, '&', then the
 		// page arguments.
-		string[] paramD = new string[] {
+		return string.Concat(new string[] {
 			GetDashboardPath(useFile),
 			"?",
 			UrlDecoration.GetUrlVariables(),
 			ClientInfo.GetDispatchVariables(),
 			"&",
 			page
-		};
-		return string.Concat(paramD);
+		});
 	}
 
 	public static void CloseWindowAsync() {
-		Boolean lockTaken_this = false;
-		object _this = _lock;
-		try {
-			System.Threading.Monitor.Enter(_this, ref lockTaken_this);
+		lock (_lock) {
 			if ((_instance != null) && _instance.IsHandleCreated) {
 				// Runs on the window thread. It checks _instance again because OnClosed may
 				// already have cleared it, and any exception from Close is dropped.
@@ -121,14 +111,11 @@ sealed partial class WebCacheBrowserWindow : ChildWindowBrowser {
 				// BeginInvoke returns at once, so the caller never waits on the window thread.
 				_instance.BeginInvoke(closeWindow);
 			}
-		} finally {
-			if (lockTaken_this)
-				System.Threading.Monitor.Exit(_this);
 		}
 	}
 
 	private WebCacheBrowserWindow() {
-		int bytesRead = 0;
+		int bytesDeleted = 0;
 
 		this.Size = new Size(840, 640);
 		this.FormClosed += this.OnClosed;
@@ -138,15 +125,15 @@ sealed partial class WebCacheBrowserWindow : ChildWindowBrowser {
 		try {
 			// Both the local and the remote entries are removed, so neither stale copy is shown
 			// whichever setting is active. A failure is logged and the window still opens.
-			// bytesRead then keeps only what was counted before the failure.
-			bytesRead = WebCache.RemoveEntriesUnder(GetDashboardPath(true));
-			bytesRead += WebCache.RemoveEntriesUnder(GetDashboardPath(false));
+			// bytesDeleted then keeps only what was counted before the failure.
+			bytesDeleted = WebCache.RemoveEntriesUnder(GetDashboardPath(true));
+			bytesDeleted += WebCache.RemoveEntriesUnder(GetDashboardPath(false));
 		} catch (Exception e) {
 			Log.Error("Dashboard cache clean failed", e);
 		}
 
 		Log.Debug("Clearing dashboard cache complete  " + DateTime.Now.ToLongTimeString());
-		Log.Debug("Bytes deleted  " + bytesRead);
+		Log.Debug("Bytes deleted  " + bytesDeleted);
 	}
 
 	private void OnNavigationError(object sender, ref object url, ref object frame, ref object stop, ref bool cancel) {
@@ -158,15 +145,9 @@ sealed partial class WebCacheBrowserWindow : ChildWindowBrowser {
 	}
 
 	private void OnClosed(object sender, System.Windows.Forms.FormClosedEventArgs e) {
-		Boolean lockTaken_this = false;
-		object _this = _lock;
-		try {
-			System.Threading.Monitor.Enter(_this, ref lockTaken_this);
+		lock (_lock) {
 			// Clearing this lets the next OpenOnUiThread start a fresh window thread.
 			_instance = null;
-		} finally {
-			if (lockTaken_this)
-				System.Threading.Monitor.Exit(_this);
 		}
 	}
 
