@@ -197,7 +197,7 @@ sealed class ClientObject : IDisposable
 
         menu.Items.Add(helpItem);
 
-        helpItem.DropDownItems.Add("Version", null, new EventHandler(OnOpenFaqClicked));
+        helpItem.DropDownItems.Add("Version", null, new EventHandler(OnOpenVersionClicked));
 
         if (((IxledorTheme.Theme)ThemeFactory.GetDefaultTheme()).ShowHelp)
         {
@@ -208,7 +208,7 @@ sealed class ClientObject : IDisposable
             helpItem.DropDownItems.Add("Contact Support", null, new EventHandler(OnOpenWebsiteClicked));
         }
 
-        helpItem.DropDownItems.Add("Code Components", null, new EventHandler(OnOpenForumClicked));
+        helpItem.DropDownItems.Add("Code Components", null, new EventHandler(OnOpenCodeComponentsClicked));
 
         ToolStripMenuItem aboutItem = new ToolStripMenuItem("&About", null, new EventHandler(OnAboutClicked));
 
@@ -350,7 +350,7 @@ sealed class ClientObject : IDisposable
 
             HashSet<string> reachedLimits = new HashSet<string>();
 
-            IDispatchCallsProxy dispatch = Proxy.GetProxyFor<IDispatchCallsProxy>("Dispatch");
+            IDispatchCallsProxy dispatch = Proxy.GetProxyFor<IDispatchCallsProxy>(DispatchConstants.NamedPipe);
             // 500 × 10 gives 5000 ms between polls.
             int pollInterval = 500 * 10;
 
@@ -667,7 +667,7 @@ sealed class ClientObject : IDisposable
     void OnToggleLocalDispatchClicked(object sender, EventArgs e)
     {
 
-        IDispatchCallsProxy dispatch = Proxy.GetProxyFor<IDispatchCallsProxy>("Dispatch");
+        IDispatchCallsProxy dispatch = Proxy.GetProxyFor<IDispatchCallsProxy>(DispatchConstants.NamedPipe);
 
         if (dispatch.IsDispatchingLocal())
         {
@@ -808,7 +808,7 @@ sealed class ClientObject : IDisposable
         Commands.LaunchUrl("https://" + Props.webSub + ".dispatch-vendor.example/help/contact?v=" + Props.baseUrl + "&platform=win&url-variables=" + Uri.EscapeDataString(UrlDecoration.GetUrlVariables()) + "&session-id=" + Props.supportSub + ClientInfo.BuildReport());
 
     }
-    public void OnOpenFaqClicked(object sender, EventArgs e)
+    public void OnOpenVersionClicked(object sender, EventArgs e)
     {
 
         WebCacheBrowserWindow.OpenOnUiThread("help/about");
@@ -826,7 +826,7 @@ sealed class ClientObject : IDisposable
         Commands.LaunchUrl("http://www.dispatch-vendor.example/help/troubleshooting-guide/");
 
     }
-    public void OnOpenForumClicked(object sender, EventArgs e)
+    public void OnOpenCodeComponentsClicked(object sender, EventArgs e)
     {
 
         Commands.LaunchUrl("http://www.dispatch-vendor.example/help/code-components/");
