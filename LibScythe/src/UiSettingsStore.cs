@@ -27,36 +27,36 @@ internal sealed class UiSettingsStore
         lock (SyncRoot)
         {
             Log.Info("attempting to load ui settings");
-            bool flag = false;
+            bool loaded = false;
             // The path is per user, so each Windows account has its own settings file and backup.
             if (File.Exists(Library.Directories.Settings(BuildVersion.ProductTag) + "\\ui_settings_" + Environment.UserName + ".xml"))
             {
                 try
                 {
                     Load(Library.Directories.Settings(BuildVersion.ProductTag) + "\\ui_settings_" + Environment.UserName + ".xml");
-                    flag = true;
+                    loaded = true;
                 }
-                catch (Exception arg)
+                catch (Exception ex)
                 {
-                    Log.Error("error loading the current ui_settings.  we will try to load from the backup", arg);
+                    Log.Error("error loading the current ui_settings.  we will try to load from the backup", ex);
                 }
             }
             else
             {
                 Log.Debug("unable to find current ui_settings");
             }
-            if (!flag)
+            if (!loaded)
             {
                 if (File.Exists(Library.Directories.Settings(BuildVersion.ProductTag) + "\\ui_settings_" + Environment.UserName + ".backup.xml"))
                 {
                     try
                     {
                         Load(Library.Directories.Settings(BuildVersion.ProductTag) + "\\ui_settings_" + Environment.UserName + ".backup.xml");
-                        flag = true;
+                        loaded = true;
                     }
-                    catch (Exception arg2)
+                    catch (Exception ex)
                     {
-                        Log.Error("error loading the current ui_settings.  we will try to load from the backup", arg2);
+                        Log.Error("error loading the current ui_settings.  we will try to load from the backup", ex);
                     }
                 }
                 else
@@ -64,7 +64,7 @@ internal sealed class UiSettingsStore
                     Log.Debug("unable to find current backup ui_settings");
                 }
             }
-            if (!flag)
+            if (!loaded)
             {
                 Log.Debug("unable to load from backup or \"current\" save file.  we will use default settings");
             }
@@ -81,9 +81,9 @@ internal sealed class UiSettingsStore
         {
             Deserialize(path);
         }
-        catch (InvalidOperationException arg)
+        catch (InvalidOperationException ex)
         {
-            Log.Debug("error deserializing the ui file", arg);
+            Log.Debug("error deserializing the ui file", ex);
             // The caller then tries the backup, or keeps the defaults without writing them.
             throw;
         }
@@ -129,9 +129,9 @@ internal sealed class UiSettingsStore
                 }
                 File.Copy(Library.Directories.Settings(BuildVersion.ProductTag) + "\\ui_settings_" + Environment.UserName + ".xml", Library.Directories.Settings(BuildVersion.ProductTag) + "\\ui_settings_" + Environment.UserName + ".backup.xml");
             }
-            catch (Exception arg)
+            catch (Exception ex)
             {
-                Log.Error("error saving ui settings", arg);
+                Log.Error("error saving ui settings", ex);
             }
         }
     }
