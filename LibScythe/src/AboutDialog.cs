@@ -72,11 +72,11 @@ internal sealed class AboutDialog : Ixledor.UiElements.AboutBox
     {
         get 
         {
-            object[] attrubute = Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(AssemblyCopyrightAttribute), false);
-            if (attrubute.Length == 0)
+            object[] attributes = Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(AssemblyCopyrightAttribute), false);
+            if (attributes.Length == 0)
                 return string.Empty;
 
-            return ((AssemblyCopyrightAttribute)attrubute[0]).Copyright;
+            return ((AssemblyCopyrightAttribute)attributes[0]).Copyright;
         }
     }
 
