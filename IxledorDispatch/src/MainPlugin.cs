@@ -133,11 +133,11 @@ namespace Ixledor.Dispatch
         public List<Tuple<string, Image>> DeviceIcons()
         {
             List<Tuple<string, Image>> device_icons = new List<Tuple<string, Image>>();
-            Assembly thisExe;
-            thisExe = System.Reflection.Assembly.GetAssembly(typeof(MainPlugin));
+            Assembly thisAssembly;
+            thisAssembly = System.Reflection.Assembly.GetAssembly(typeof(MainPlugin));
             // The resource name must match the embedded resource exactly, or the stream is null
             // and the Bitmap constructor throws.
-            Tuple<string, Image> device_icon = new Tuple<string, Image>(DeviceIconType.NETWORK.ToString(), new Bitmap(thisExe.GetManifestResourceStream("dispatch.png")));
+            Tuple<string, Image> device_icon = new Tuple<string, Image>(DeviceIconType.NETWORK.ToString(), new Bitmap(thisAssembly.GetManifestResourceStream("dispatch.png")));
             device_icons.Add(device_icon);
             return device_icons;
         }
