@@ -11,19 +11,19 @@ sealed class ModularExponentiation
     /// </summary>
     private static ModularValue SumEm(ModularValue a, ExponentValue exponentA, ModularValue b, ExponentValue exponentB)
     {
-        int maxScore = Math.Max(exponentA.BitLength(), exponentB.BitLength());
-        ModularValue result = a.Multiply(b);
+        int bitLength = Math.Max(exponentA.BitLength(), exponentB.BitLength());
+        ModularValue ab = a.Multiply(b);
         ModularValue sum = a.GetModulus().One();
 
         // If both exponents are zero the loop never runs and the result is one.
-        for (int i = maxScore - 1; (i >= 0); i--)
+        for (int i = bitLength - 1; (i >= 0); i--)
         {
             sum = sum.Square();
             if (exponentA.TestBit(i))
             {
                 if (exponentB.TestBit(i))
                 {
-                    sum = sum.Multiply(result);
+                    sum = sum.Multiply(ab);
                 }
                 else
                 {
