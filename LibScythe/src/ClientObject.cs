@@ -410,7 +410,7 @@ sealed class ClientObject : IDisposable
                             // This turns the peak into megabits using a 1048576 divisor. For
                             // example, 2621440 gives 2.5 × 8 = 20, which is reported as
                             // "cap%2F20".
-                            double mbps = ((double)maxBandwidth / 1048576.0) * 8.0;
+                            double mbps = (maxBandwidth / 1048576.0) * 8.0;
 
                             string mbpsText = (Math.Round(mbps)).ToString();
 

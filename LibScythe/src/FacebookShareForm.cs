@@ -59,7 +59,7 @@ sealed class FacebookShareForm : Form {
         uint adapters = dispatchCalls.GetMaxNumAdapters();
         // bw is read as bytes per second. For example, 2,621,440 / 1,048,576 = 2.5, and 2.5 × 8 =
         // 20 Mb/s.
-        double megabits = ((((double)bw) / 1048576d) * 8d);
+        double megabits = ((bw / 1048576d) * 8d);
 
         // One stock line is picked at random each time the dialog is built.
         string theLine = stockLines[rand.Next(stockLines.Length)];
